@@ -9,6 +9,7 @@ public class GameManager : Singleton<GameManager> {
 
     [HideInInspector]
     public MapObject Map;
+    public float GameTimeScale = 1f;
     /// <summary>
     /// Both callbacks start as empty delegates, so they can be invoked without a null check even
     /// when nothing has subscribed.

@@ -25,6 +25,11 @@ public class Localization : Singleton<Localization>
     [Tooltip("Worksheet key, starting with 'od*', you can find it in 'https://spreadsheets.google.com/feeds/worksheets/%SREADSHEET_KEY%/private/full'")]
     public string WorksheetKey = "default";
 
+    private void Awake()
+    {
+        LoadDefaultLanguage();
+    }
+
     /// <summary>
     /// Uses the device language in lower case, e.g. "english", which must match an asset file name
     /// under Resources/Localizations.

@@ -1,0 +1,6 @@
+public enum DisableMode
+{
+    Destroy,
+    DestroyImmediate,
+    Disable
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TileSpriteObject : ScriptableObject
+{
+    public Sprite Sprite;
+    public TileType Parameters;
+}

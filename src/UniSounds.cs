@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Default sounds shared by the UI.
+/// </summary>
+public class UniSounds : Singleton<UniSounds>
+{
+    public AudioClip ButtonClick;
+}

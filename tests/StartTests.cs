@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Control = MapObject.TeamParameters.ControlType;
+
+public class StartTests : GameTest
+{
+    [Fact]
+    public void PossibleMovesFollowMovePricesAndUnits()
+    {
+        Open(1);
+        // y=2: . . . . .
+        // y=1: S o F W .   S the swordsman, o its team mate, F forest, W water
+        // y=0: . . e . e   e enemies
+        MapObject map = Map(5, 3, new[] { Control.Player, Control.AI },
+            ("Swordsman", 0, 1, 0), ("Swordsman", 1, 1, 0), ("Bandit", 2, 0, 1), ("Bandit", 4, 0, 1));
+        SetTile(map, 2, 1, "Forest");
+        SetTile(map, 3, 1, "Water");
+        GM.MapLoader.LoadMap(map);
+
+        Unit.PossibleMoves moves = UnitAt(0, 1).GetPossibleMoves();
+
+        var cells = moves.Tiles.Select(t => (t.X, t.Y)).OrderBy(c => c).ToList();
+        Assert.Equal(new List<(int, int)> { (0, 0), (0, 1), (0, 2), (1, 0), (1, 1), (1, 2), (2, 1), (2, 2) }, cells);
+        Assert.Equal(0, moves.Tiles.Find(t => t.X == 2 && t.Y == 1).MovePointsLeft);
+        Assert.False(moves.Tiles.Find(t => t.X == 1 && t.Y == 1).CanStopOnTile);
+
+        Unit.AttackableUnit target = Assert.Single(moves.AttackableUnits);
+        Assert.Same(UnitAt(2, 0), target.Unit);
+        Assert.Equal((1, 0), (target.Tile.BestPosition.X, target.Tile.BestPosition.Y));
+        Assert.Empty(moves.AttackableFromCurrentTile);
+    }
+
+    [Fact]
+    public void IntroDemoBattleEndsAndLoadsTheNextMap()
+    {
+        Open(0);
+        MapObject first = GM.Map;
+        int finished = 0;
+        GM.OnGameFinished += result => finished++;
+
+        for (int i = 0; i < 600 && finished == 0; i++)
+        {
+            Host.Wait(1);
+        }
+
+        Assert.Equal(1, finished);
+        Assert.Contains(Logs, line => line.StartsWith("Dead: "));
+        Assert.NotSame(first, GM.Map);
+        Assert.True(GM.UnitsManager.GetTeamUnits(0).Count > 0 && GM.UnitsManager.GetTeamUnits(1).Count > 0);
+    }
+}
