@@ -170,13 +170,11 @@ public class AStar : ModernBehaviour {
             AddOpenTile( neighbour, reach, tile );
         }
 
-        // A cheaper route to a tile that is already open changes its scores but not its position
-        // in OpenSet.
+        // A cheaper route to a tile that is already open takes it to its new place in OpenSet.
         if( reach < neighbour.ReachScore )
         {
-            // Here TotalScore is set to the heuristic alone, without reach, unlike in AddOpenTile.
-            neighbour.SetOpen( reach, GetHeuristicPrice( neighbour.MapTile, EndTile ) );
-            neighbour.Previous = tile;
+            OpenSet.Remove( neighbour );
+            AddOpenTile( neighbour, reach, tile );
         }
     }
 

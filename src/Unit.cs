@@ -255,7 +255,7 @@ public class Unit : ModernBehaviour
     float t = 0f;
     foreach (WalkableTile tile in path)
     {
-      Vector3 targetPos = new Vector3(tile.X, tile.Y);
+      Vector3 targetPos = new Vector3(tile.X, tile.Y) + UnitShift;
       renderCalc.Update(X, Y, tile.X, tile.Y);
 
       // t is clamped to 1 by Mathf.Min, so the exact comparison does end the loop; at Speed 5 and
