@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Lists the missions as buttons named after their SaveCode; a press reports the mission.
 /// </summary>
-public class MissionListView : MonoBehaviour
+public class MissionListView : ListView
 {
     public Action<Mission> OnMissionSelected;
 
@@ -23,18 +21,5 @@ public class MissionListView : MonoBehaviour
                 }
             });
         }
-    }
-
-    /// <summary>
-    /// The Text child shares the button's name, so the screen shows which button it labels.
-    /// </summary>
-    Button CreateButton(string name, string text)
-    {
-        var buttonObject = new GameObject(name);
-        buttonObject.transform.SetParent(transform);
-        var textObject = new GameObject(name);
-        textObject.transform.SetParent(buttonObject.transform);
-        textObject.AddComponent<Text>().text = text;
-        return buttonObject.AddComponent<Button>();
     }
 }

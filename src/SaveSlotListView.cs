@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Lists the save slots as buttons "Slot1", "Slot2"...; a press reports the slot number and its
 /// progress, null for an empty slot.
 /// </summary>
-public class SaveSlotListView : MonoBehaviour
+public class SaveSlotListView : ListView
 {
     public Action<int, GameProgress> OnSlotSelected;
 
@@ -27,18 +25,5 @@ public class SaveSlotListView : MonoBehaviour
                 }
             });
         }
-    }
-
-    /// <summary>
-    /// The Text child shares the button's name, so the screen shows which button it labels.
-    /// </summary>
-    Button CreateButton(string name, string text)
-    {
-        var buttonObject = new GameObject(name);
-        buttonObject.transform.SetParent(transform);
-        var textObject = new GameObject(name);
-        textObject.transform.SetParent(buttonObject.transform);
-        textObject.AddComponent<Text>().text = text;
-        return buttonObject.AddComponent<Button>();
     }
 }

@@ -13,6 +13,7 @@ public abstract class GameTest : IDisposable
 {
     protected readonly Commands Host = new Commands();
     protected readonly List<string> Logs = new List<string>();
+    private readonly List<string> Exceptions = new List<string>();
 
     protected GameTest()
     {
@@ -31,11 +32,17 @@ public abstract class GameTest : IDisposable
     {
         Application.logMessageReceived -= Logged;
         EngineLoop.Reset();
+        // The engine catches what a message or coroutine throws, as Unity does; no job may throw.
+        Assert.Empty(Exceptions);
     }
 
     private void Logged(string condition, string stackTrace, LogType type)
     {
         Logs.Add(condition);
+        if (type == LogType.Exception)
+        {
+            Exceptions.Add(condition + "\n" + stackTrace);
+        }
     }
 
     protected static GameManager GM

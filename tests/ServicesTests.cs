@@ -53,7 +53,7 @@ public class ServicesTests : GameTest
         Text title = Find<Text>("Title");
         int changes = 0;
         localization.OnLocalizationChange += () => changes++;
-        Assert.Equal("Tavern Tactics", title.text);
+        Assert.Equal("Welcome to the tavern!", title.text);
         Assert.Equal("ERR_NOPE", localization.Get("NOPE"));
 
         title.GetComponent<LocalizedText>().SetTag("OUTRO_TITLE", 1);
