@@ -58,7 +58,7 @@ public class BattleTests : GameTest
         Assert.Equal(attacker.transform.position, Assert.Single(Explosions()).transform.position);
         Run("wait 1");
         Assert.False(attacker.MoveAvailible || attacker.AttackAvailible);
-        Assert.Empty(Logs.Where(l => l.StartsWith("Game finished")));
+        Assert.DoesNotContain(Logs, l => l.StartsWith("Game finished"));
     }
 
     [Fact]
