@@ -10,7 +10,6 @@ public class SKSound
 
     public AudioClip Clip { get; private set; }
     public float Volume { get; private set; }
-    public bool Loop { get; private set; }
     public bool IsPlaying { get; private set; }
 
     public SKSound(SoundKit kit)
@@ -23,7 +22,6 @@ public class SKSound
         stop();
         Clip = clip;
         Volume = volume;
-        Loop = loop;
         IsPlaying = true;
         Debug.Log("SoundKit: play music " + ClipName(clip) + " volume " + volume);
     }
