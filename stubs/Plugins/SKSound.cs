@@ -17,7 +17,7 @@ public class SKSound
         Kit = kit;
     }
 
-    public void Play(AudioClip clip, float volume, bool loop)
+    public void Play(AudioClip clip, float volume)
     {
         stop();
         Clip = clip;

@@ -13,7 +13,7 @@ public class SoundKit : Singleton<SoundKit>
 
     public void PlayBackgroundMusic(AudioClip clip, float volume, bool loop = true)
     {
-        BackgroundSound.Play(clip, volume, loop);
+        BackgroundSound.Play(clip, volume);
     }
 
     public void StopBackgroundMusic()
