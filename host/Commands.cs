@@ -13,6 +13,10 @@ public class Commands
     public static readonly int FramesPerSecond = 60;
 
     private MapTile Hovered;
+    /// <summary>
+    /// A map load hands pooled tiles out again: the same object may stand at another cell.
+    /// </summary>
+    private (int X, int Y) HoveredCell;
 
     public void Start(int scene)
     {
@@ -44,13 +48,38 @@ public class Commands
             return true;
         }
         Console.WriteLine("> " + line.Trim());
+        if (words[0] == "quit")
+        {
+            return false;
+        }
+        bool step;
+        try
+        {
+            step = Run(words);
+        }
+        catch (Exception e) when (e is FormatException || e is OverflowException || e is ArgumentException || e is IndexOutOfRangeException)
+        {
+            // A mistyped line is told and skipped, as an unknown command is.
+            Console.WriteLine("Can't read \"" + line.Trim() + "\": " + e.Message);
+            return true;
+        }
+        if (step)
+        {
+            EngineLoop.Step();
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Runs one command; true when a frame follows it.
+    /// </summary>
+    private bool Run(string[] words)
+    {
         switch (words[0])
         {
-            case "quit":
-                return false;
             case "wait":
                 Wait(Float(words[1]));
-                return true;
+                return false;
             case "hover":
                 Hover(Tile(words));
                 break;
@@ -80,9 +109,8 @@ public class Commands
                 break;
             default:
                 Console.WriteLine("Unknown command: " + words[0]);
-                return true;
+                return false;
         }
-        EngineLoop.Step();
         return true;
     }
 
@@ -116,7 +144,7 @@ public class Commands
 
     public void Hover(MapTile tile)
     {
-        if (tile == null || tile == Hovered)
+        if (tile == null || (tile == Hovered && HoveredCell == (tile.X, tile.Y)))
         {
             return;
         }
@@ -125,6 +153,7 @@ public class Commands
             Hovered.OnPointerExit(Pointer(Hovered));
         }
         Hovered = tile;
+        HoveredCell = (tile.X, tile.Y);
         tile.OnPointerEnter(Pointer(tile));
     }
 

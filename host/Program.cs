@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The start: plays the engine's part. Registers the scenes, loads the first one (argument, default 0),
-/// then runs the commands read from standard input, one a line, until quit or the end of input.
+/// then runs the commands read from standard input, one a line, until quit or the end of input,
+/// and saves the prefs.
 /// </summary>
 public static class Program
 {
@@ -17,5 +18,7 @@ public static class Program
         while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null && commands.Execute(line))
         {
         }
+        // Unity saves the prefs when the application quits.
+        PlayerPrefs.Save();
     }
 }

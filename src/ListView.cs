@@ -16,6 +16,8 @@ public class ListView : MonoBehaviour
         var textObject = new GameObject(name);
         textObject.transform.SetParent(buttonObject.transform);
         textObject.AddComponent<Text>().text = text;
-        return buttonObject.AddComponent<Button>();
+        var button = buttonObject.AddComponent<Button>();
+        buttonObject.AddComponent<ButtonSound>();
+        return button;
     }
 }

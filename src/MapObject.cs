@@ -102,5 +102,8 @@ public class MapObject : ScriptableObject
         {
             Tiles.Add(tiles.Random());
         }
+        // Turns need a team, even with no units.
+        Teams.Clear();
+        Teams.Add(new TeamParameters());
     }
 }

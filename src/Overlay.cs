@@ -35,6 +35,7 @@ public class Overlay : ModernBehaviour {
     }
 
     public void CallArrowCreation() {
+        ArrowPath.HidePath();
         if (Player.SelectedUnit != null) {
             // A reachable tile takes priority: the attack arrow is drawn only when the hovered
             // tile is not a move target.

@@ -226,6 +226,7 @@ public class PlayerControl : ModernBehaviour
         {
             Highlight(target.Tile.X, target.Tile.Y, AttackColor);
         }
+        GetComponent<Overlay>().CallArrowCreation();
     }
 
     private void Highlight(int x, int y, Color color)
@@ -249,6 +250,7 @@ public class PlayerControl : ModernBehaviour
         Targets = new List<Unit.AttackableUnit>();
 
         HideFightPrediction();
+        GetComponent<Overlay>().CallArrowCreation();
         if (GM.GameUI != null)
         {
             GM.GameUI.HideDeselectWarning();

@@ -11,8 +11,8 @@ using UnityEngine;
 public class Unit : ModernBehaviour
 {
   /// <summary>
-  /// Offset added to a cell's corner when spawning, so the unit sits half a tile right of the cell
-  /// origin.
+  /// Offset added to a cell's corner when spawning and moving, so the unit sits half a tile right
+  /// of the cell origin.
   /// </summary>
   public static readonly Vector3 UnitShift = new Vector3(0.5f, 0);
   public static readonly Vector3 UnitCenter = new Vector3(0.5f, 0.5f);

@@ -14,7 +14,7 @@ public static class Utils
 
     public static T Random<T>() where T : struct, Enum
     {
-        T[] values = Enum.GetValues<T>();
+        T[] values = (T[])Enum.GetValues(typeof(T));
         return values[UnityEngine.Random.Range(0, values.Length)];
     }
 

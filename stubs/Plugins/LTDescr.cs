@@ -35,11 +35,11 @@ public class LTDescr
     }
 
     /// <summary>
-    /// Retargets the tween while it runs; a local Y move takes the vector's y.
+    /// Retargets the local Y move while it runs.
     /// </summary>
     public LTDescr setTo(Vector3 to)
     {
-        To = MovesLocalY ? to.y : to.x;
+        To = to.y;
         return this;
     }
 

@@ -8,7 +8,7 @@ public class SKSound
     readonly SoundKit Kit;
     Coroutine Fade;
 
-    public AudioClip Clip { get; private set; }
+    AudioClip Clip;
     public float Volume { get; private set; }
     public bool IsPlaying { get; private set; }
 

@@ -35,7 +35,7 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(1, 1, 0));
+        public Bounds bounds => new Bounds { size = new Vector3(1, 1, 0) };
     }
 
     public sealed class AudioClip : Object
@@ -64,12 +64,6 @@ namespace UnityEngine
                     m_Colors[pair.Key] = pair.Value;
                 }
             }
-        }
-
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
         }
 
         public void SetColor(string name, Color value)

@@ -273,7 +273,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => 1f / 60f;
-        public static float time => (float)timeAsDouble;
         public static int frameCount => EngineLoop.s_Frame;
         internal static double timeAsDouble => EngineLoop.s_Frame / 60.0;
     }

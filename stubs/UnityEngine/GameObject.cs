@@ -64,6 +64,7 @@ namespace UnityEngine
                 }
             }
             Component c = Attach(type);
+            Serialization.FillNulls(c, 0);
             EngineLoop.Refresh(c);
             return c;
         }

@@ -140,14 +140,7 @@ namespace UnityEngine
     [Serializable]
     public struct Bounds
     {
-        public Vector3 center;
         public Vector3 size;
-
-        public Bounds(Vector3 center, Vector3 size)
-        {
-            this.center = center;
-            this.size = size;
-        }
     }
 
     public static class Mathf

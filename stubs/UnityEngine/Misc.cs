@@ -2,6 +2,7 @@
 // and the attributes that the game uses.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace UnityEngine
@@ -14,7 +15,21 @@ namespace UnityEngine
 
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isPlaying => true;
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
+        /// <summary>
+        /// The machine's UI culture; the invariant culture counts as English.
+        /// </summary>
+        public static SystemLanguage systemLanguage
+        {
+            get
+            {
+                CultureInfo culture = CultureInfo.CurrentUICulture;
+                if (culture.Equals(CultureInfo.InvariantCulture))
+                {
+                    return SystemLanguage.English;
+                }
+                return Enum.TryParse(new CultureInfo(culture.TwoLetterISOLanguageName).EnglishName, out SystemLanguage language) ? language : SystemLanguage.Unknown;
+            }
+        }
 
         /// <summary>
         /// The folder "persistent" under the working directory, made on first use.
@@ -143,7 +158,6 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        IPhonePlayer = 8,
         Android = 11,
         LinuxPlayer = 13,
     }
@@ -152,6 +166,7 @@ namespace UnityEngine
     {
         English = 10,
         Russian = 30,
+        Unknown = 42,
     }
 
     public enum KeyCode
@@ -161,18 +176,15 @@ namespace UnityEngine
 
     public enum CursorLockMode
     {
-        None,
-        Locked,
-        Confined,
+        Confined = 2,
     }
 
     public enum LogType
     {
-        Error,
-        Assert,
-        Warning,
-        Log,
-        Exception,
+        Error = 0,
+        Warning = 2,
+        Log = 3,
+        Exception = 4,
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -172,6 +172,28 @@ namespace UnityEngine
                 ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
         }
 
+        /// <summary>
+        /// As Unity's serializer does, a serialized string becomes empty and a null array, list or
+        /// serializable class a new one, filled the same way down to Unity's depth limit.
+        /// </summary>
+        public static void FillNulls(object target, int depth)
+        {
+            foreach (FieldInfo f in Fields(target.GetType()))
+            {
+                Type t = f.FieldType;
+                object value = f.GetValue(target);
+                if (value == null && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t))
+                {
+                    value = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : New(t);
+                    f.SetValue(target, value);
+                }
+                if (depth < 10 && value != null && !t.IsValueType && !(value is string || value is IList || value is Object))
+                {
+                    FillNulls(value, depth + 1);
+                }
+            }
+        }
+
         public static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
             foreach (FieldInfo f in Fields(from.GetType()))

@@ -1,5 +1,5 @@
 // Part of the stand-in for the Unity engine: Resources (files under Resources/ in the working
-// directory) and PlayerPrefs (a JSON file in persistentDataPath).
+// directory) and PlayerPrefs (kept in memory until Save, then a JSON file in persistentDataPath).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -99,19 +99,16 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Values[key] = value;
-            Save();
         }
 
         public static void DeleteKey(string key)
         {
             Values.Remove(key);
-            Save();
         }
 
         public static void DeleteAll()
         {
             Values.Clear();
-            Save();
         }
 
         public static void Save()

@@ -22,11 +22,7 @@ namespace UnityEngine
         public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
         public Transform root => m_Parent == null ? this : m_Parent.root;
 
-        public Transform parent
-        {
-            get { return m_Parent; }
-            set { SetParent(value); }
-        }
+        public Transform parent => m_Parent;
 
         /// <summary>
         /// World position: the parent's position plus the local position scaled by the parent's scales.

@@ -14,11 +14,6 @@ namespace UnityEngine.Events
     {
         internal List<Delegate> m_Calls = new List<Delegate>();
 
-        public void RemoveAllListeners()
-        {
-            m_Calls.Clear();
-        }
-
         /// <summary>
         /// A listener on an object inside the copied hierarchy is moved to that object's copy.
         /// </summary>
@@ -40,11 +35,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             m_Calls.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            m_Calls.Remove(call);
         }
 
         public void Invoke()
@@ -72,7 +62,6 @@ namespace UnityEngine.UI
         static Material s_DefaultMaterial;
         [SerializeField] Material m_Material;
 
-        [field: SerializeField] public Color color { get; set; } = Color.white;
 
         /// <summary>
         /// A shared default material until one is set.
@@ -132,11 +121,7 @@ namespace UnityEngine.UI
         [field: SerializeField] public bool interactable { get; set; } = true;
         [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick
-        {
-            get { return m_OnClick; }
-            set { m_OnClick = value; }
-        }
+        public ButtonClickedEvent onClick => m_OnClick;
 
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
