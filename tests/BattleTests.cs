@@ -17,47 +17,35 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void MissionIsWonByAKillAndReportedThroughTheResultsWindow()
+    public void CounterHitsTheAttackerAndEachHitShowsOnTheUnitsAndTheCamera()
     {
         Open(1);
-        GM.MapLoader.LoadMap(Resources.Load<MapObject>("Maps/Mission"));
-        Unit bandit = UnitAt(2, 2);
-        Run("wait 0.1", "click 1 2", "click 2 2", "press Attack");
-
-        UnitExplosion explosion = Assert.Single(Explosions());
-        Assert.Equal(bandit.transform.position, explosion.transform.position);
-        Run("wait 0.1");
-        Assert.NotEqual(0f, Camera.main.transform.localPosition.y);
-        Assert.Equal(0, bandit.Health);
-
-        Run("wait 1");
-        Assert.Null(UnitAt(2, 2));
-        Assert.False(bandit.gameObject.activeSelf);
-        Assert.DoesNotContain(bandit, GM.UnitsManager.GetTeamUnits(1));
-        Assert.Contains("Game finished, winner: 0", Logs);
-        Run("wait 0.5");
-        Assert.NotNull(Find<RectTransform>("ResultsWindow"));
-        Assert.Equal("Mission", GM.Map.name);
-
-        Run("wait 1.5");
-        Assert.Equal("Tavern", GM.Map.name);
-    }
-
-    [Fact]
-    public void CounterHitsTheAttackerWithItsOwnExplosion()
-    {
-        Open(1);
-        MapObject map = Map(3, 1, new[] { Control.Player, Control.Player }, ("Swordsman", 0, 0, 0), ("Swordsman", 1, 0, 1));
+        MapObject map = Map(3, 1, new[] { Control.Player, Control.Player }, ("Swordsman", 1, 0, 0), ("Swordsman", 0, 0, 1));
         GM.MapLoader.LoadMap(map);
-        Unit attacker = UnitAt(0, 0), defender = UnitAt(1, 0);
-        Run("wait 0.1", "click 0 0", "click 1 0", "press Attack", "wait 0.45");
+        Unit attacker = UnitAt(1, 0), defender = UnitAt(0, 0);
+        SpriteRenderer health = defender.UnitHealth.GetComponent<SpriteRenderer>();
+        Assert.Equal("Health_10", health.sprite.name);
+        Run("wait 0.1", "click 1 0", "click 0 0", "press Attack");
+
+        Assert.True(attacker.Visual.IsFlipped && attacker.GetComponent<SpriteRenderer>().flipX);
+        Assert.False(defender.Visual.IsFlipped || defender.GetComponent<SpriteRenderer>().flipX);
+        Assert.Equal(defender.transform.position, Assert.Single(Explosions()).transform.position);
+        Assert.NotEqual(0, Camera.main.transform.localPosition.y);
+        Assert.Equal("Health_9", health.sprite.name);
+        Run("wait 0.45");
         Assert.Equal(5, defender.Health);
         Assert.Equal(10, attacker.Health);
         Run("wait 0.1");
         Assert.Equal(8, attacker.Health);
         Assert.Equal(attacker.transform.position, Assert.Single(Explosions()).transform.position);
+
         Run("wait 1");
+        Assert.Equal("Health_5", health.sprite.name);
         Assert.False(attacker.MoveAvailible || attacker.AttackAvailible);
+        Assert.Equal(0.5f, attacker.GetComponent<SpriteRenderer>().color.a);
+        Assert.Equal(1f, defender.GetComponent<SpriteRenderer>().color.a);
+        Assert.Equal(Vector3.zero, Camera.main.transform.localPosition);
+        Assert.Empty(Explosions());
         Assert.DoesNotContain(Logs, l => l.StartsWith("Game finished"));
     }
 

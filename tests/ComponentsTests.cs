@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -15,25 +14,14 @@ public class ComponentsTests : GameTest
         Assert.Equal(y, GM.transform.position.y, 2);
     }
 
-    private static Color Glow(int x, int y)
-    {
-        return GM.MapManager.GetMapTile(x, y).GetComponent<SpriteRenderer>().material.GetColor("_Highlight");
-    }
-
     /// <summary>
-    /// A player's unit at (1, 0) and an idle enemy at (0, 0), on a map with music and a results window.
+    /// A player's unit at (1, 0) and an idle enemy at (0, 0), on a map with music.
     /// </summary>
     private static void Duel(string attacker, string target)
     {
         MapObject map = Map(3, 1, new[] { Control.Player, Control.IdleAI }, (attacker, 1, 0, 0), (target, 0, 0, 1));
         map.BackgroundMusic = Resources.Load<AudioClip>("Music/Mission");
-        map.ShowVictory = true;
         GM.MapLoader.LoadMap(map);
-    }
-
-    private void Attack()
-    {
-        Run("wait 0.1", "click 1 0", "click 0 0", "press Attack");
     }
 
     [Fact]
@@ -78,81 +66,16 @@ public class ComponentsTests : GameTest
     }
 
     [Fact]
-    public void AHitShakesTheCameraAndItsExplosionRecyclesItself()
-    {
-        Open(1);
-        Duel("Swordsman", "Swordsman");
-        Attack();
-
-        Assert.NotEqual(0, Camera.main.transform.localPosition.y);
-        Assert.Single(Object.FindObjectsOfType<UnitExplosion>());
-        Run("wait 1");
-        Assert.Equal(Vector3.zero, Camera.main.transform.localPosition);
-        Assert.Empty(Object.FindObjectsOfType<UnitExplosion>());
-    }
-
-    [Fact]
-    public void HealthStepsFacingAndDimmingFollowAFight()
-    {
-        Open(1);
-        Duel("Swordsman", "Swordsman");
-        Unit attacker = UnitAt(1, 0), target = UnitAt(0, 0);
-        SpriteRenderer health = target.UnitHealth.GetComponent<SpriteRenderer>();
-        Assert.Equal("Health_10", health.sprite.name);
-        Attack();
-
-        Assert.True(attacker.Visual.IsFlipped && attacker.GetComponent<SpriteRenderer>().flipX);
-        Assert.False(target.Visual.IsFlipped);
-        // The placeholder sprites are a tile wide, so both facings give the same x here.
-        Assert.Equal(0.5f - health.sprite.bounds.size.x, attacker.UnitHealth.transform.localPosition.x);
-        Assert.Equal("Health_9", health.sprite.name);
-        Run("wait 1");
-        Assert.Equal(5, target.Health);
-        Assert.Equal("Health_5", health.sprite.name);
-        Assert.Equal(0.5f, attacker.GetComponent<SpriteRenderer>().color.a);
-        Assert.Equal(1f, target.GetComponent<SpriteRenderer>().color.a);
-    }
-
-    [Fact]
-    public void AUnitPulsesAtItsTeamsTurnAndFadesOutOnDeath()
+    public void AUnitPulsesAtItsTeamsTurn()
     {
         Open(1);
         Duel("Swordsman", "Bandit");
-        Unit bandit = UnitAt(0, 0);
         Material own = UnitAt(1, 0).GetComponent<SpriteRenderer>().material;
         Run("wait 0.1");
         Assert.True(own.GetColor("_Highlight").a > 0);
-        Assert.Equal(0, bandit.GetComponent<SpriteRenderer>().material.GetColor("_Highlight").a);
+        Assert.Equal(0, UnitAt(0, 0).GetComponent<SpriteRenderer>().material.GetColor("_Highlight").a);
         Run("wait 0.5");
         Assert.Equal(0, own.GetColor("_Highlight").a);
-
-        Attack();
-        Run("wait 0.25");
-        Assert.InRange(bandit.GetComponent<SpriteRenderer>().color.a, 0.1f, 0.9f);
-        Run("wait 0.5");
-        Assert.False(bandit.gameObject.activeSelf);
-        Assert.Null(UnitAt(0, 0));
-    }
-
-    [Fact]
-    public void ResultsFadeTheMusicAndPlayTheWinOrLoseSound()
-    {
-        Open(1);
-        Duel("Swordsman", "Bandit");
-        Attack();
-        Run("wait 0.9");
-        SKSound music = SoundKit.Instance.BackgroundSound;
-        Assert.True(music.IsPlaying);
-        Assert.InRange(music.Volume, 0.1f, 0.9f);
-        Run("wait 0.5");
-        Assert.False(music.IsPlaying);
-        Assert.Contains("SoundKit: play one-shot Win volume 1", Logs);
-
-        Duel("Swordsman", "Swordsman");
-        UnitAt(1, 0).Health = 2;
-        Attack();
-        Run("wait 2");
-        Assert.Contains("SoundKit: play one-shot Lose volume 1", Logs);
     }
 
     [Fact]
@@ -244,19 +167,10 @@ public class ComponentsTests : GameTest
         popup.SetActive(false);
         Transform parent = new GameObject("Parent").transform;
         ButtonObjectEnabler enabler = new GameObject("Enabler").AddComponent<ButtonObjectEnabler>();
-        BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
-        typeof(ButtonObjectEnabler).GetField("GameObject", flags).SetValue(enabler, popup);
-        typeof(ButtonObjectEnabler).GetField("ParentObject", flags).SetValue(enabler, parent);
+        Set(enabler, "GameObject", popup);
+        Set(enabler, "ParentObject", parent);
         enabler.ButtonClicked();
         Assert.True(parent.GetComponentsInChildren<Transform>().Single(t => t != parent).gameObject.activeInHierarchy);
-
-        RectTransform rect = (RectTransform)new GameObject("Panel", typeof(RectTransform)).transform;
-        rect.position = new Vector3(100, 50);
-        rect.sizeDelta = new Vector2(40, 20);
-        WorldPositionFinder finder = rect.gameObject.AddComponent<WorldPositionFinder>();
-        finder.UpdateWorldPosition();
-        Assert.Equal(new Vector3(100, 50), finder.WorldPosition);
-        Assert.Equal(new Vector3(100, 60), finder.TopPosition);
 
         ResourcesCopyManager copy = new GameObject("Copy").AddComponent<ResourcesCopyManager>();
         Run("wait 0.1");

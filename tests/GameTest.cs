@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -111,5 +112,30 @@ public abstract class GameTest : IDisposable
     protected static void SetTile(MapObject map, int x, int y, string tile)
     {
         map.Tiles[y * map.Width + x] = Resources.Load<TileSpriteObject>("Tiles/" + tile);
+    }
+
+    /// <summary>
+    /// The tile's pulsing highlight colour at this frame (zero when none).
+    /// </summary>
+    protected static Color Glow(int x, int y)
+    {
+        return GM.MapManager.GetMapTile(x, y).SpriteRenderer.material.GetColor("_Highlight");
+    }
+
+    /// <summary>
+    /// Sets a serialized field, declared on the object's class or a base class, as a scene file would.
+    /// </summary>
+    protected static void Set(object target, string field, object value)
+    {
+        for (Type type = target.GetType(); type != null; type = type.BaseType)
+        {
+            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (info != null)
+            {
+                info.SetValue(target, value);
+                return;
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
     }
 }

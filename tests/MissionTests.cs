@@ -63,7 +63,39 @@ public class MissionTests : GameTest
         Assert.True(MM.IsSpecialMap);
         Assert.NotNull(Find<Button>("NextTurn"));
 
-        Run("click 1 2", "click 2 2", "press Attack", "wait 10");
+        Unit attacker = UnitAt(1, 2), bandit = UnitAt(2, 2);
+        Run("click 1 2", "click 2 2");
+        Assert.Equal("Разбойник", Shown("AttackName"));
+        Assert.Equal("Защита местности: 0%", Shown("AttackDefence"));
+        Assert.Equal("Ожидаемый урон: 10", Shown("AttackDamage"));
+
+        Run("press Attack");
+        Assert.Null(GM.PlayerControl.SelectedUnit);
+        Assert.Null(Find<AttackInfo>("AttackInfo"));
+        Assert.False(Find<Button>("NextTurn").interactable);
+        Run("wait 0.25");
+        Assert.Equal(0, bandit.Health);
+        Assert.InRange(bandit.GetComponent<SpriteRenderer>().color.a, 0.1f, 0.9f);
+        Run("wait 0.5");
+        Assert.True(bandit.IsDead);
+        Assert.False(bandit.gameObject.activeSelf);
+        Assert.Null(UnitAt(2, 2));
+        Assert.DoesNotContain(bandit, GM.UnitsManager.GetTeamUnits(1));
+        Assert.Same(attacker, UnitAt(1, 2));
+        Assert.False(attacker.MoveAvailible || attacker.AttackAvailible);
+
+        // The results window fades the music out while it waits to appear.
+        Run("wait 0.15");
+        SKSound music = SoundKit.Instance.BackgroundSound;
+        Assert.True(music.IsPlaying);
+        Run("wait 0.7");
+        Assert.Contains("Game finished, winner: 0", Logs);
+        Assert.NotNull(Find<RectTransform>("ResultsWindow"));
+        Assert.False(music.IsPlaying);
+        Assert.Contains("SoundKit: play one-shot Win volume 1", Logs);
+        Assert.Equal("Mission", GM.Map.name);
+
+        Run("wait 1.5");
         Assert.True(MM.IsTavern);
         Assert.False(MM.IsSpecialMap);
         Assert.True(Singleton<Unlocks>.Instance.HaveUnlock("Mission"));
@@ -85,6 +117,7 @@ public class MissionTests : GameTest
         Host.Wait(10);
 
         Assert.Contains("Game finished, winner: 1", Logs);
+        Assert.Contains("SoundKit: play one-shot Lose volume 1", Logs);
         Assert.True(MM.IsTavern);
         Assert.False(MM.IsSpecialMap);
         Assert.False(Singleton<Unlocks>.Instance.HaveUnlock("Mission"));

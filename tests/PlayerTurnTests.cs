@@ -25,14 +25,6 @@ public class PlayerTurnTests : GameTest
         Assert.Equal("Mission", GM.Map.name);
     }
 
-    /// <summary>
-    /// The tile's pulsing highlight colour at this frame (zero when none).
-    /// </summary>
-    private static Color Glow(int x, int y)
-    {
-        return GM.MapManager.GetMapTile(x, y).SpriteRenderer.material.GetColor("_Highlight");
-    }
-
     private static Vector3[] Arrows()
     {
         return GM.GetComponentInChildren<ArrowPath>().GetComponentsInChildren<SpriteRenderer>().Select(a => a.transform.position).ToArray();
@@ -96,27 +88,6 @@ public class PlayerTurnTests : GameTest
         Assert.True(NextTurnInteractable);
         Assert.True(Glow(2, 2).r > 0);
         Assert.Equal(0, Glow(2, 0).a);
-    }
-
-    [Fact]
-    public void AttackInfoPredictsTheHitAndAttackKills()
-    {
-        OpenMission();
-        Unit attacker = UnitAt(1, 2), bandit = UnitAt(2, 2);
-        Run("click 1 2", "click 2 2");
-
-        Assert.Equal("Разбойник", Find<Text>("AttackName").text);
-        Assert.Equal("Защита местности: 0%", Find<Text>("AttackDefence").text);
-        Assert.Equal("Ожидаемый урон: 10", Find<Text>("AttackDamage").text);
-
-        Run("press Attack");
-        Assert.Null(Player.SelectedUnit);
-        Assert.Null(Find<AttackInfo>("AttackInfo"));
-        Assert.False(NextTurnInteractable);
-        Run("wait 1");
-        Assert.True(bandit.IsDead);
-        Assert.Same(attacker, UnitAt(1, 2));
-        Assert.False(attacker.MoveAvailible || attacker.AttackAvailible);
     }
 
     [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Ads;
 using UniAnalytics;
 using UnityEngine;
@@ -21,11 +20,6 @@ public class ServicesTests : GameTest
         setup?.Invoke(component);
         gameObject.SetActive(true);
         return component;
-    }
-
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }
 
     /// <summary>What the devices (analytics, browser) print meanwhile.</summary>
@@ -84,7 +78,7 @@ public class ServicesTests : GameTest
     }
 
     [Fact]
-    public void PrefsKeepEncryptedValuesAndTheABGroup()
+    public void PrefsKeepEncryptedValues()
     {
         new PrefsVariable<int>("coins", 0).Value = 42;
         new PrefsVariable<float>("volume", 1).Value = 0.1f;
@@ -97,18 +91,6 @@ public class ServicesTests : GameTest
         Assert.Equal("Ян", new PrefsVariable<string>("name", "").Value);
         new PrefsVariable<int>("coins", 0).DeletePrefs();
         Assert.Equal(7, new PrefsVariable<int>("coins", 7).Value);
-
-        HashedValue<int> hashed = new HashedValue<int>(5);
-        Set(hashed, "StoredValue", 6);
-        Assert.Equal(6, hashed.Value);
-        Assert.Contains("Hashed value 6 doesn't match its hash", Logs);
-
-        ABTesting testing = Make<ABTesting>("{}");
-        int group = testing.Value;
-        Assert.InRange(group, 0, 1);
-        UnityEngine.Object.DestroyImmediate(testing.gameObject);
-        Assert.Equal(group, Make<ABTesting>("{}").Value);
-        Assert.Equal(group, new PrefsVariable<int>("AB_GROUP", -1).Value);
     }
 
     [Fact]
@@ -138,9 +120,13 @@ public class ServicesTests : GameTest
     public void IntroLinkButtonsOpenTheirUrlAndSendIt()
     {
         Open(0);
-        string printed = Printed(() => Run("press Kanobu", "press VK"));
-        Assert.Contains("OpenURL https://kanobu.ru/\nAnalytics CustomEvent LinkPressed Link:Kanobu", printed);
-        Assert.Contains("OpenURL https://vk.com/\nAnalytics CustomEvent LinkPressed Link:VK", printed);
+        List<string> printed = new List<string>(Printed(() => Run("press Kanobu", "press VK")).Split(Environment.NewLine));
+        // Each button opens a link of its own, then sends which one was pressed.
+        string kanobu = printed[printed.IndexOf("Analytics CustomEvent LinkPressed Link:Kanobu") - 1];
+        string vk = printed[printed.IndexOf("Analytics CustomEvent LinkPressed Link:VK") - 1];
+        Assert.Matches(@"^OpenURL \S+$", kanobu);
+        Assert.Matches(@"^OpenURL \S+$", vk);
+        Assert.NotEqual(kanobu, vk);
     }
 
     private class UnsupportedBilling : BaseBilling

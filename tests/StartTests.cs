@@ -36,18 +36,20 @@ public class StartTests : GameTest
     public void IntroDemoBattleEndsAndLoadsTheNextMap()
     {
         Open(0);
-        MapObject first = GM.Map;
-        int finished = 0;
-        GM.OnGameFinished += result => finished++;
+        // The length of the log at each map load, to see which loads follow the end of a battle.
+        var loads = new List<int>();
+        GM.MapLoader.OnMapLoaded += () => loads.Add(Logs.Count);
+        int finished = -1;
 
-        for (int i = 0; i < 600 && finished == 0; i++)
+        for (int i = 0; i < 600 && finished < 0; i++)
         {
             Host.Wait(1);
+            finished = Logs.FindIndex(line => line.StartsWith("Game finished, winner: "));
         }
 
-        Assert.Equal(1, finished);
-        Assert.Contains(Logs, line => line.StartsWith("Dead: "));
-        Assert.NotSame(first, GM.Map);
+        Assert.NotEqual(-1, finished);
+        Assert.Contains(Logs.Take(finished), line => line.StartsWith("Dead: "));
+        Assert.Contains(loads, at => at > finished);
         Assert.True(GM.UnitsManager.GetTeamUnits(0).Count > 0 && GM.UnitsManager.GetTeamUnits(1).Count > 0);
     }
 }
