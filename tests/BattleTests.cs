@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Control = MapObject.TeamParameters.ControlType;
 
@@ -97,6 +98,8 @@ public class BattleTests : GameTest
         Run("wait 0.2");
         Assert.Contains(2, turns);
         Assert.Equal(3, GM.TurnManager.CurrentTurn);
+        // The NPC team passed at once, from inside the announcement of its turn.
+        Assert.Equal("Turn: 3", Find<Text>("TurnInfo").text);
         Run("wait 0.7");
         Assert.Equal(5, swordsman.Health);
         Run("wait 0.4");

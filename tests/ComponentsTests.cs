@@ -33,8 +33,6 @@ public class ComponentsTests : GameTest
         AssertMapAt(-3, -2.5f);
 
         MapObject map = GM.MapLoader.LoadRandomMap(40, 30);
-        // A random map has no teams; turns need one.
-        map.Teams.Add(new MapObject.TeamParameters());
         Assert.All(map.Tiles, tile => Assert.Contains(tile, GM.MapManager.TileSpritesList.Tiles));
         Assert.Same(map.GetTile(39, 29), GM.MapManager.GetMapTile(39, 29).TileSpriteObject);
         AssertMapAt(-8, -4.5f);
@@ -56,7 +54,7 @@ public class ComponentsTests : GameTest
     public void ScreenChangeRefitsTheCameraAndClampsTheMapAgain()
     {
         Open(1);
-        GM.MapLoader.LoadRandomMap(40, 30).Teams.Add(new MapObject.TeamParameters());
+        GM.MapLoader.LoadRandomMap(40, 30);
         Assert.Equal(4.5f, Camera.main.orthographicSize, 3);
 
         Run("screen 1280 1024");

@@ -20,6 +20,7 @@ public abstract class GameTest : IDisposable
     {
         EngineLoop.Reset();
         PlayerPrefs.DeleteAll();
+        PlayerPrefs.Save();
         string saves = Path.Combine(Application.persistentDataPath, "SaveGames");
         if (Directory.Exists(saves))
         {

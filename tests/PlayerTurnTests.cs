@@ -23,6 +23,8 @@ public class PlayerTurnTests : GameTest
         Open(1);
         Run("wait 0.2", "click 1 2", "click 4 3", "press DialogButton", "press DialogButton", "press DialogButton", "wait 0.2");
         Assert.Equal("Mission", GM.Map.name);
+        // The tavern's way to the elder went with its map.
+        Assert.Empty(Arrows());
     }
 
     private static Vector3[] Arrows()
@@ -65,6 +67,21 @@ public class PlayerTurnTests : GameTest
     }
 
     [Fact]
+    public void TypedCellsGetTheirEventsAfterALoadAndMistypedLinesAreSkipped()
+    {
+        Open(1);
+        Run("wait 0.2", "click 1 2", "click 4 3");
+        MapTile hovered = GM.MapManager.GetMapTile(4, 3);
+        Run("press DialogButton", "press DialogButton", "press DialogButton", "wait 0.2");
+        // The pool gave the tile object that the pointer was on to another cell of the new map.
+        Assert.NotEqual((4, 3), (hovered.X, hovered.Y));
+
+        Run("hover " + hovered.X + " " + hovered.Y);
+        Assert.Contains("[" + hovered.X + ", " + hovered.Y + "]", Find<Text>("TileInfo").text);
+        Assert.True(Host.Execute("key UpArrow") && Host.Execute("mouse 10"));
+    }
+
+    [Fact]
     public void MovingLocksNextTurnAndTheOwnCellKeepsTheAttack()
     {
         OpenMission();
@@ -74,6 +91,7 @@ public class PlayerTurnTests : GameTest
         Assert.False(NextTurnInteractable);
         Assert.Null(Player.SelectedUnit);
         Run("wait 1");
+        Assert.Empty(Arrows());
         Assert.Same(unit, UnitAt(0, 0));
         Assert.Equal(TilePosition(0, 0) + Unit.UnitShift, unit.transform.position);
         Assert.False(unit.MoveAvailible);
@@ -100,6 +118,7 @@ public class PlayerTurnTests : GameTest
         Assert.Equal("Ожидаемый урон: 5", Find<Text>("AttackDamage").text);
 
         Run("press Attack", "wait 2");
+        Assert.Empty(Arrows());
         Assert.Same(attacker, UnitAt(2, 0));
         Assert.Equal(5, target.Health);
         Assert.True(attacker.Health < 10);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Ads;
 using UniAnalytics;
@@ -61,6 +62,19 @@ public class ServicesTests : GameTest
         Assert.True(localization.SetLocalization("german", true));
         Assert.Equal("Thanks for playing!", title.text);
         Assert.Equal(2, changes);
+
+        CultureInfo culture = CultureInfo.CurrentUICulture;
+        CultureInfo.CurrentUICulture = new CultureInfo("ru-RU");
+        try
+        {
+            EngineLoop.Reset();
+            Open(0);
+            Assert.Equal("Добро пожаловать в таверну!", Find<Text>("Title").text);
+        }
+        finally
+        {
+            CultureInfo.CurrentUICulture = culture;
+        }
     }
 
     [Fact]
@@ -80,11 +94,15 @@ public class ServicesTests : GameTest
     [Fact]
     public void PrefsKeepEncryptedValues()
     {
+        string disk = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
         new PrefsVariable<int>("coins", 0).Value = 42;
         new PrefsVariable<float>("volume", 1).Value = 0.1f;
         new PrefsVariable<string>("name", "").Value = "Ян";
         Assert.Equal("coins42", CipherQueen.Decrypt(PlayerPrefs.GetString("coins")));
         Assert.NotEqual("coins42", PlayerPrefs.GetString("coins"));
+        Assert.DoesNotContain("coins", File.ReadAllText(disk));
+        PrefsVariable<int>.SaveToDisk();
+        Assert.Contains("coins", File.ReadAllText(disk));
 
         Assert.Equal(42, new PrefsVariable<int>("coins", 0).Value);
         Assert.Equal(0.1f, new PrefsVariable<float>("volume", 1).Value);
@@ -127,6 +145,7 @@ public class ServicesTests : GameTest
         Assert.Matches(@"^OpenURL \S+$", kanobu);
         Assert.Matches(@"^OpenURL \S+$", vk);
         Assert.NotEqual(kanobu, vk);
+        Assert.Equal(2, Logs.FindAll(line => line == "SoundKit: play one-shot ButtonClick volume 1").Count);
     }
 
     private class UnsupportedBilling : BaseBilling
@@ -160,7 +179,8 @@ public class ServicesTests : GameTest
     [Fact]
     public void AdsRelayVideoEventsAndNotificationsScheduleRefuseAndCancel()
     {
-        AdsManager ads = Make<AdsManager>("{'Key':{}}");
+        // Made on first use, as a caller with no scene object gets them.
+        AdsManager ads = AdsManager.Instance;
         List<string> events = new List<string>();
         ads.OnVideoStarted += () => events.Add("started");
         ads.OnVideoFinished += () => events.Add("finished");
@@ -170,7 +190,7 @@ public class ServicesTests : GameTest
         ads.PlayVideo();
         Assert.Equal(new[] { "started", "finished", "closed" }, events);
 
-        NotificationsManager notifications = Make<NotificationsManager>("{'Keys':{}}");
+        NotificationsManager notifications = NotificationsManager.Instance;
         notifications.Add("Energy", "Full", TimeSpan.FromHours(1));
         Assert.Contains("Notification 'Energy' scheduled after: 01:00:00", Logs);
         Assert.Equal(-1, notifications.Add("Late", "", DateTime.Now.AddHours(-1)));

@@ -51,5 +51,7 @@ public class StartTests : GameTest
         Assert.Contains(Logs.Take(finished), line => line.StartsWith("Dead: "));
         Assert.Contains(loads, at => at > finished);
         Assert.True(GM.UnitsManager.GetTeamUnits(0).Count > 0 && GM.UnitsManager.GetTeamUnits(1).Count > 0);
+        // The demo plays its own music over every map.
+        Assert.Equal(new[] { "SoundKit: play music Intro volume 1" }, Logs.Where(line => line.Contains(" music ")));
     }
 }
