@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -27,6 +28,8 @@ public abstract class GameTest : IDisposable
             Directory.Delete(saves, true);
         }
         Scenes.Register();
+        // The system language and number format are the machine's; the tests expect English ones.
+        CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
         Application.logMessageReceived += Logged;
     }
 

@@ -63,18 +63,10 @@ public class ServicesTests : GameTest
         Assert.Equal("Thanks for playing!", title.text);
         Assert.Equal(2, changes);
 
-        CultureInfo culture = CultureInfo.CurrentUICulture;
         CultureInfo.CurrentUICulture = new CultureInfo("ru-RU");
-        try
-        {
-            EngineLoop.Reset();
-            Open(0);
-            Assert.Equal("Добро пожаловать в таверну!", Find<Text>("Title").text);
-        }
-        finally
-        {
-            CultureInfo.CurrentUICulture = culture;
-        }
+        EngineLoop.Reset();
+        Open(0);
+        Assert.Equal("Добро пожаловать в таверну!", Find<Text>("Title").text);
     }
 
     [Fact]
