@@ -165,8 +165,8 @@ public class ComponentsTests : GameTest
         popup.SetActive(false);
         Transform parent = new GameObject("Parent").transform;
         ButtonObjectEnabler enabler = new GameObject("Enabler").AddComponent<ButtonObjectEnabler>();
-        Set(enabler, "GameObject", popup);
-        Set(enabler, "ParentObject", parent);
+        Scenes.Set(enabler, "GameObject", popup);
+        Scenes.Set(enabler, "ParentObject", parent);
         enabler.ButtonClicked();
         Assert.True(parent.GetComponentsInChildren<Transform>().Single(t => t != parent).gameObject.activeInHierarchy);
 

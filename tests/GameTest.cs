@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -124,22 +123,5 @@ public abstract class GameTest : IDisposable
     protected static Color Glow(int x, int y)
     {
         return GM.MapManager.GetMapTile(x, y).SpriteRenderer.material.GetColor("_Highlight");
-    }
-
-    /// <summary>
-    /// Sets a serialized field, declared on the object's class or a base class, as a scene file would.
-    /// </summary>
-    protected static void Set(object target, string field, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null)
-            {
-                info.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
     }
 }

@@ -163,7 +163,7 @@ public class ServicesTests : GameTest
         billing.OnPurchaseSucceeded += (product, id, receipt, signature) => Assert.Fail("paid");
         Assert.False(billing.Purchase("gold"));
         Assert.Contains("Shop is not initialized!", Logs);
-        Set(billing, "Billing", new UnsupportedBilling());
+        Scenes.Set(billing, "Billing", new UnsupportedBilling());
         Assert.False(billing.Purchase("gold"));
         Assert.Contains("Billing is unavailible", Logs);
     }
@@ -200,17 +200,17 @@ public class ServicesTests : GameTest
         sandbox.SetActive(false);
         EnvironmentObjectsDisabler environment = Make<EnvironmentObjectsDisabler>("{'Mode':'Disable'}", e =>
         {
-            Set(e, "SandboxActive", new[] { sandbox });
-            Set(e, "ProductionActive", new[] { production });
+            Scenes.Set(e, "SandboxActive", new[] { sandbox });
+            Scenes.Set(e, "ProductionActive", new[] { production });
         });
         Assert.True(sandbox.activeSelf && !production.activeSelf);
-        Set(environment, "Mode", DisableMode.Destroy);
+        Scenes.Set(environment, "Mode", DisableMode.Destroy);
         environment.SetEnvironment(PlayMode.Production);
         Host.Frames(1);
         Assert.True(sandbox == null && !production.activeSelf);
 
-        Make<PlatformObjectDisabler>("{'DisableOnPlatforms':['LinuxPlayer'],'Mode':'DestroyImmediate'}", d => Set(d, "Objects", new List<GameObject> { linux }));
-        Make<PlatformObjectDisabler>("{'DisableOnPlatforms':['Android'],'Mode':'Disable'}", d => Set(d, "Objects", new List<GameObject> { android }));
+        Make<PlatformObjectDisabler>("{'DisableOnPlatforms':['LinuxPlayer'],'Mode':'DestroyImmediate'}", d => Scenes.Set(d, "Objects", new List<GameObject> { linux }));
+        Make<PlatformObjectDisabler>("{'DisableOnPlatforms':['Android'],'Mode':'Disable'}", d => Scenes.Set(d, "Objects", new List<GameObject> { android }));
         Assert.True(linux == null && android.activeSelf);
 
         UnityEngine.Object.DestroyImmediate(Singleton<PlayModeManager>.Instance.gameObject);
@@ -279,7 +279,7 @@ public class ServicesTests : GameTest
         GameScreen toasts = new GameScreen("Toast");
         toasts.AddScreen(Mover("Toast", ScreenType.Popup, true));
         toasts.Screens[0].gameObject.SetActive(false);
-        Make<ScreensManager>("{'InitialScreen':'Menu'}", s => Set(s, "Popups", new List<GameScreen> { toasts }));
+        Make<ScreensManager>("{'InitialScreen':'Menu'}", s => Scenes.Set(s, "Popups", new List<GameScreen> { toasts }));
         ScreenMover menu = Mover("Menu", ScreenType.Screen), shop = Mover("Shop", ScreenType.Screen), hint = Mover("Hint", ScreenType.Popup);
         Host.Frames(1);
         Assert.True(menu.gameObject.activeSelf && !shop.gameObject.activeSelf && !hint.gameObject.activeSelf && Toasts() == 0);
