@@ -9,7 +9,7 @@ public class CameraShake : MonoBehaviour {
 		// easeShake moves the object up and down around its local Y for one period.
 		var shakeTween = LeanTween.moveLocalY(gameObject, shakeAmount, shakePeriodTime).setEase(LeanTweenType.easeShake);
 		// Shrinks the shake amplitude to zero over dropOffTime by retargeting the running shake
-		// tween each frame.
-		LeanTween.value(gameObject, shakeAmount, 0f, dropOffTime).setOnUpdate((val) => shakeTween.setTo(Vector3.up * val)).setEase(LeanTweenType.easeOutQuad);
+		// tween each frame; a single-axis tween reads its target from x.
+		LeanTween.value(gameObject, shakeAmount, 0f, dropOffTime).setOnUpdate((val) => shakeTween.setTo(new Vector3(val, 0))).setEase(LeanTweenType.easeOutQuad);
 	}
 }

@@ -13,6 +13,14 @@ public class FontLoader : ModernBehaviour
         FontsManager.Instance.OnFontChanged += FontChanged;
     }
 
+    void OnDestroy()
+    {
+        if (FontsManager.Exists())
+        {
+            FontsManager.Instance.OnFontChanged -= FontChanged;
+        }
+    }
+
     void FontChanged(LanguageFont font)
     {
         Text.font = font.BitmapFont.Font;

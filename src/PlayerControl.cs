@@ -181,15 +181,6 @@ public class PlayerControl : ModernBehaviour
         StartAction();
         GM.UnitsControl.MoveUnit(unit, tile, () =>
         {
-            // A unit that can't attack after moving is done; another keeps its attack.
-            if (unit.Parameters.CanAttackAfterMove)
-            {
-                unit.MoveOnTheSameTile();
-            }
-            else
-            {
-                unit.FinishTurn();
-            }
             FinishAction();
             Select(unit);
         });

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -72,13 +73,13 @@ public class PrefsVariable<T> : TypeCaller<T>
 
     protected override void SaveValue(int value)
     {
-        SaveValue(value.ToString());
+        SaveValue(value.ToString(CultureInfo.InvariantCulture));
     }
 
     protected override void SaveValue(float value)
     {
         //save perfect float point value - rounding error is bad
-        SaveValue(value.ToString("R"));
+        SaveValue(value.ToString("R", CultureInfo.InvariantCulture));
     }
 
     protected override void SaveValue(string value)
@@ -95,13 +96,13 @@ public class PrefsVariable<T> : TypeCaller<T>
 
     protected override int LoadInt()
     {
-        // Convert uses the current culture, the same culture ToString used when saving.
-        return System.Convert.ToInt32(LoadString());
+        // Both sides use the invariant culture, so the text reads back on any device.
+        return System.Convert.ToInt32(LoadString(), CultureInfo.InvariantCulture);
     }
 
     protected override float LoadFloat()
     {
-        return System.Convert.ToSingle(LoadString());
+        return System.Convert.ToSingle(LoadString(), CultureInfo.InvariantCulture);
     }
 
     protected override string LoadString()
@@ -119,12 +120,12 @@ public class PrefsVariable<T> : TypeCaller<T>
 
     void SetDefault(int value)
     {
-        SetDefault(value.ToString());
+        SetDefault(value.ToString(CultureInfo.InvariantCulture));
     }
 
     void SetDefault(float value)
     {
-        SetDefault(value.ToString("R"));
+        SetDefault(value.ToString("R", CultureInfo.InvariantCulture));
     }
 
     void SetDefault(string value)

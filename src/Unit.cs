@@ -242,6 +242,7 @@ public class Unit : ModernBehaviour
     // The starting tile is dropped from the path, so the coroutine only walks to the tiles after
     // it.
     List<WalkableTile> path = tile.GetFullPath(true);
+    FinishMove();
     StartCoroutine(MoveUnit(path, finishDelegate));
   }
   /// <summary>

@@ -31,9 +31,11 @@ public class BattleTests : GameTest
         Assert.True(attacker.Visual.IsFlipped && attacker.GetComponent<SpriteRenderer>().flipX);
         Assert.False(defender.Visual.IsFlipped || defender.GetComponent<SpriteRenderer>().flipX);
         Assert.Equal(defender.transform.position, Assert.Single(Explosions()).transform.position);
-        Assert.NotEqual(0, Camera.main.transform.localPosition.y);
         Assert.Equal("Health_9", health.sprite.name);
-        Run("wait 0.45");
+        // A quarter of the shake's period in, near its top, the shake has only begun to fade.
+        Run("wait 0.05");
+        Assert.InRange(Camera.main.transform.localPosition.y, 0.03f, 0.05f);
+        Run("wait 0.4");
         Assert.Equal(5, defender.Health);
         Assert.Equal(10, attacker.Health);
         Run("wait 0.1");

@@ -81,6 +81,10 @@ public class ServicesTests : GameTest
         Localization.Instance.SetLocalization("english");
         Assert.Contains("Can't find font for english", Logs);
         Assert.Same(Resources.Load<Font>("Fonts/Cyr"), text.font);
+        // A text that is gone no longer hears of font changes.
+        UnityEngine.Object.Destroy(text.gameObject);
+        Host.Frames(1);
+        Assert.Null(FontsManager.Instance.OnFontChanged);
     }
 
     [Fact]

@@ -35,11 +35,12 @@ public class LTDescr
     }
 
     /// <summary>
-    /// Retargets the local Y move while it runs.
+    /// Retargets the tween while it runs; a single-value tween, such as a local Y move, keeps its
+    /// target in x.
     /// </summary>
     public LTDescr setTo(Vector3 to)
     {
-        To = to.y;
+        To = to.x;
         return this;
     }
 
