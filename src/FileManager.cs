@@ -1,5 +1,4 @@
 using System.IO;
-using System.Runtime.InteropServices;
 
 public static class FileManager
 {
@@ -25,7 +24,7 @@ public static class FileManager
         return path;
     }
 
-    public static Stream GetResourcesStream(string path, [Optional, DefaultParameterValue(FileMode.Open)]FileMode mode)
+    public static Stream GetResourcesStream(string path, FileMode mode = FileMode.Open)
     {
         // The path is relative to the working directory's Resources folder, not Unity's
         // Resources.Load.
