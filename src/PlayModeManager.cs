@@ -35,10 +35,10 @@ public class PlayModeManager : Singleton<PlayModeManager>
 	void Init()
 	{
 		Debug.LogWarning("PlayModeParams not set, loading it");
-		PlayModeParams = Resources.Load<PlayModeParams>(global::PlayModeParams.Path);
+		PlayModeParams = Resources.Load<PlayModeParams>(PlayModeParams.Path);
 		if (PlayModeParams == null)
 		{
-			Debug.LogError("PlayModeParams is null, couldn't find it at " + global::PlayModeParams.Path);
+			Debug.LogError("PlayModeParams is null, couldn't find it at " + PlayModeParams.Path);
 			PlayModeParams = ScriptableObject.CreateInstance<PlayModeParams>();
 		}
 	}
