@@ -127,8 +127,8 @@ public class HintInfo : TileAttachedPanel
 
         // With no unit, the tile panel moves up to the unit panel's place and the window shrinks
         // to PanelShrinkedHeight.
-        float unitPanelY = noUnit ? UnitPanelY : TilePanelY;
-        TilePanel.anchoredPosition = new Vector2(TilePanel.anchoredPosition.x, unitPanelY);
+        float tilePanelY = noUnit ? UnitPanelY : TilePanelY;
+        TilePanel.anchoredPosition = new Vector2(TilePanel.anchoredPosition.x, tilePanelY);
 
         float size = noUnit ? PanelShrinkedHeight : PanelDefaultHeight;
         RectTransform.sizeDelta = new Vector2(RectTransform.sizeDelta.x, size);

@@ -204,13 +204,13 @@ public class UnitsManager : ModernBehaviour
         NotSpawnedUnits.RemoveAt(i--);
 
         int x = unit.X, y = unit.Y;
-        Unit freed = Units[y, x];
+        Unit standingUnit = Units[y, x];
         // If a unit stands on the spawn cell, the new unit goes to the first cell that unit could
         // stop on; if none is found it still tries the original cell and CreateUnit logs the
         // clash.
-        if (freed != null)
+        if (standingUnit != null)
         {
-          Unit.PossibleMoves moves = freed.GetPossibleMoves();
+          Unit.PossibleMoves moves = standingUnit.GetPossibleMoves();
           foreach (Unit.WalkableTile tile in moves.Tiles)
           {
             if (tile.CanStopOnTile)
