@@ -53,8 +53,8 @@ public class TileAttachedPanel : GuiBehaviour
             return;
         }
 
-        // TransformPoint(0.5, 0.5) gives the centre of the tile in world space.
-        Vector3 tilePosition = Tile.transform.TransformPoint(new Vector3(0.5f, 0.5f));
+        // TransformPoint(Unit.UnitCenter) gives the centre of the tile in world space.
+        Vector3 tilePosition = Tile.transform.TransformPoint(Unit.UnitCenter);
         Vector3 screenPosition = Camera.WorldToViewportPoint(tilePosition);
         Vector2 screenSize = Canvas.sizeDelta;
         Vector2 value = Vector2.Scale(screenSize, screenPosition);
