@@ -36,7 +36,7 @@ public abstract class GameTest : IDisposable
     {
         Application.logMessageReceived -= Logged;
         EngineLoop.Reset();
-        // The engine catches what a message or coroutine throws, as Unity does; no job may throw.
+        // The engine catches what a message or coroutine throws, as Unity does; a test fails on any.
         Assert.Empty(Exceptions);
     }
 
