@@ -133,8 +133,7 @@ public class BillingManager : Singleton<BillingManager>
 	BaseBilling	CreateBilling()
 	{
 				Log.Warning("Couldn't find billing for current platform: " + Application.platform + ", using stub billing instead", collectStatistics: true);
-				BaseBilling billing = new StubBilling();
-				return billing;
+				return new StubBilling();
 	}
 
 	void	SetEventListeners()

@@ -146,9 +146,7 @@ public class PrefsVariable<T> : TypeCaller<T>
 
         // Strips the name prefix, e.g. name "coins" and stored "coins42" give "42"; the prefix
         // itself is not checked.
-        var result = value.Substring(Name.Length, value.Length - Name.Length);
-
-        return result;
+        return value.Substring(Name.Length, value.Length - Name.Length);
     }
 
     string SetResult(string value)

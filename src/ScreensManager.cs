@@ -257,14 +257,12 @@ public class ScreensManager : Singleton<ScreensManager>
 
     GameScreen GetOpenedPopup(string name)
     {
-        var result = FindScreen(CurrentPopups, name);
-        return result;
+        return FindScreen(CurrentPopups, name);
     }
 
     GameScreen GetOpenedPopup(ScreenMover screenMover)
     {
-        var result = FindScreen(CurrentPopups, screenMover);
-        return result;
+        return FindScreen(CurrentPopups, screenMover);
     }
 
     GameScreen FindScreen(List<GameScreen> screens, string name)
